@@ -1,4 +1,3 @@
-using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using BelviLix.Plugins.Models.Shunt;
 using BelviLix.Plugins.McRevClient;

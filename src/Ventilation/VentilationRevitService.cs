@@ -1,4 +1,3 @@
-using Autodesk.Revit.DB.ExtensibleStorage;
 using BelviLix.Plugins.McRevClient;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Ventilation;

@@ -1,0 +1,7 @@
+namespace BelviLix.Plugins.Models
+{
+    public static class Utils
+    {
+        public enum PipeSystemType { HydraulicPrimary }
+    }
+}
