@@ -4,6 +4,8 @@ using BelviLix.Plugins.Products.Revit.Shunt;
 using BelviLix.Plugins.Products.Revit.Ventilation;
 using System;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace BelviLix.Plugins.Products.Revit.Tests
@@ -20,6 +22,20 @@ namespace BelviLix.Plugins.Products.Revit.Tests
             }
 
             return new VentilationRevitApplication(pluginName, LoggingConfigurationFile);
+        }
+
+        [Fact]
+        public void Manifest_NamesBothAddInsInThePluginAssembly()
+        {
+            XDocument manifest = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BelviLix.Plugins.Products.Revit.addin"));
+            System.Reflection.Assembly assembly = typeof(RibbonApplication).Assembly;
+
+            foreach (XElement addIn in manifest.Root.Elements("AddIn"))
+            {
+                Assert.Equal(Path.GetFileName(assembly.Location), (string)addIn.Element("Assembly"));
+            }
+
+            Assert.Equal(new[] { typeof(VentilationAddIn), typeof(ShuntAddIn) }, manifest.Root.Elements("AddIn").Select(addIn => assembly.GetType((string)addIn.Element("FullClassName"))));
         }
 
         [Fact]
