@@ -274,9 +274,9 @@ namespace BelviLix.Plugins.Products.Revit
 
                 while(uniqueNameExists)
                 {
-                    // If the name ends in "_" no extra separator is added. For example, "ABC_"
+                    // If the base name ends in "_" no extra separator is added. For example, "ABC_"
                     // becomes "ABC_0001", while "ABC" becomes "ABC_0001" too.
-                    if (newRfaName.Substring(newRfaName.Length - 1).Equals("_"))
+                    if (rfaName.Substring(rfaName.Length - 1).Equals("_"))
                     {
                         // Suffixes always have four digits, for example count 12 gives "0012".
                         newRfaName = string.Format("{0}{1}", rfaName, count.ToString("0000"));

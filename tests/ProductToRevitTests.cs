@@ -58,6 +58,7 @@ namespace BelviLix.Plugins.Products.Revit.Tests
         [Theory]
         [InlineData("AD", "AD", "Grille", "AD,AD_0001")]
         [InlineData("AD", "AD", "Diffuser", "AD")]
+        [InlineData("ABC_", "ABC_,ABC_0001", "Grille", "ABC_,ABC_0001,ABC_0002")]
         public void AddProduct_NameTakenByAFamily_RenamesOnlyForAnotherPartClass(string productCode, string existingFamilies, string existingPartClass, string expectedFamilies)
         {
             foreach (string name in existingFamilies.Split(','))
