@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
 {
     public enum ViewType { FloorPlan, ProjectBrowser, Elevation, Section }
 
-    public enum Domain { DomainHvac, DomainPiping }
+    public enum Domain { DomainHvac }
 
     public enum BuiltInParameter { INSTANCE_ELEVATION_PARAM, RBS_DUCT_FLOW_PARAM }
 
@@ -121,12 +121,9 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public FamilyInstance(FamilySymbol symbol) : base(BuiltInParameter.INSTANCE_ELEVATION_PARAM.ToString(), BuiltInParameter.RBS_DUCT_FLOW_PARAM.ToString())
         {
-            this.Symbol = symbol;
             this.Name = symbol.Name;
             this.MEPModel.ConnectorManager.Connectors.Add(new Connector { Domain = Domain.DomainHvac });
         }
-
-        public FamilySymbol Symbol { get; }
 
         public MEPModel MEPModel { get; } = new MEPModel();
     }
@@ -311,7 +308,7 @@ namespace Autodesk.Revit.UI
 {
     using System.Windows.Media;
 
-    public enum Result { Succeeded, Failed, Cancelled }
+    public enum Result { Succeeded, Failed }
 
     public enum Tab { AddIns }
 
@@ -437,13 +434,9 @@ namespace Autodesk.Revit.UI
 
     public class SplitButton : RibbonItem
     {
-        private readonly List<PushButton> buttons = new List<PushButton>();
-
         public PushButton AddPushButton(PushButtonData buttonData)
         {
-            PushButton button = new PushButton(buttonData);
-            this.buttons.Add(button);
-            return button;
+            return new PushButton(buttonData);
         }
     }
 
