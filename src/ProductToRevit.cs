@@ -95,10 +95,14 @@ namespace BelviLix.Plugins.Products.Revit
                     // the project without instances.
                     insertProductGroup.Assimilate();
                 }
-                catch (Exception)
+                catch (Exception exc)
                 {
                     // Any exception from renaming, family creation or placement undoes every step
-                    // of this insert.
+                    // of this insert. One that left no status message gives its own.
+                    if (string.IsNullOrEmpty(statusMsg))
+                    {
+                        statusMsg = exc.Message;
+                    }
                     insertProductGroup.RollBack();
                 }
             }
@@ -224,7 +228,8 @@ namespace BelviLix.Plugins.Products.Revit
 
         /// <summary>
         /// Returns true when a family symbol exists and placement does not throw. If placeInstances
-        /// returns null, the result is still true and no parameters are set.
+        /// returns null, the result is still true and no parameters are set. An exception from
+        /// placement or from setting the parameters is passed on, so the whole insert rolls back.
         /// </summary>
         private bool CreateFamilyInstance(ref string statusMsg)
         {
@@ -254,6 +259,7 @@ namespace BelviLix.Plugins.Products.Revit
                 // This replaces any earlier text in statusMsg, so details from a failed parameter
                 // step are lost.
                 statusMsg = "Family instance creation failed.";
+                throw;
             }
 
             return instanceCreated;
