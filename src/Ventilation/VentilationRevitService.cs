@@ -103,9 +103,6 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
                 }
                 #endregion Use plain Autodesk Revit part node creation
 
-                // Runs only on success; a failed insert leaves the temporary database in place.
-                DeleteTempDatabase(airDevice);
-
                 return airDevice.GetSelectedVariantProductCodeAll();
             }
             catch(Exception exc)
@@ -115,6 +112,11 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
                 string insertAppName = this.BelviLixLoaded ? "BelviLix" : "Revit";
                 MessageBox.Show("Cannot insert device to " + insertAppName + " project." + Environment.NewLine + exc.Message, "Air device insert operation", 
                     MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                // Runs after a failed insert too, so no temporary database is left behind.
+                DeleteTempDatabase(airDevice);
             }
 
             return null;
