@@ -22,7 +22,7 @@ namespace BelviLix.Plugins.McRevClient
 
         public static bool ApiAccessGranted { get; private set; }
 
-        public void Initalize(Autodesk.Revit.UI.UIControlledApplication application)
+        public void Initialize(Autodesk.Revit.UI.UIControlledApplication application)
         {
             ApiAccess = application.LoadedApplications.OfType<IApiAccess>().FirstOrDefault();
             ApiAccessGranted = ApiAccess != null && ApiAccess.RequestAccess(this.clientId);

@@ -26,7 +26,7 @@ namespace BelviLix.Plugins.Products.Revit.Shunt
       public ShuntRevitService(Autodesk.Revit.UI.UIControlledApplication revitUiApplication)
       {
          McRevApiClient apiClient = new McRevApiClient(BelviLixRevitApiClientId);
-         apiClient.Initalize(revitUiApplication);
+         apiClient.Initialize(revitUiApplication);
       }
 
       

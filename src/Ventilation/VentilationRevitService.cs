@@ -50,7 +50,7 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
         public VentilationRevitService(Autodesk.Revit.UI.UIControlledApplication revitUiApplication)
         {
             McRevApiClient client = new McRevApiClient(mcRevitApiClientId);
-            client.Initalize(revitUiApplication);
+            client.Initialize(revitUiApplication);
         }
 
         #region Insert Air Device
