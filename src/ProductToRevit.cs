@@ -28,12 +28,12 @@ namespace BelviLix.Plugins.Products.Revit
         private Autodesk.Revit.DB.Transaction transaction;
 
 
-        public ProductToRevit(string appName, Autodesk.Revit.ApplicationServices.Application revitApp, Autodesk.Revit.UI.UIDocument revitDoc, string productCodeAll, string variantId, short sizingMode,
+        public ProductToRevit(string appName, Autodesk.Revit.ApplicationServices.Application revitApp, Autodesk.Revit.UI.UIDocument revitUiDoc, string productCodeAll, string variantId, short sizingMode,
             string qpdClassName, MemoryStream qpdStream, float offset, float airFlow)
         {
             this.appName = appName;
             this.app = revitApp;
-            this.uiDoc = revitDoc;
+            this.uiDoc = revitUiDoc;
             this.rfaName = productCodeAll;
             this.variantId = variantId;
             this.sizingMode = sizingMode;

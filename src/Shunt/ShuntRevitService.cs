@@ -11,7 +11,7 @@ namespace BelviLix.Plugins.Products.Revit.Shunt
    public class ShuntRevitService : ShuntService
    {
       #region Members
-      protected global::Autodesk.Revit.UI.UIDocument revitDoc;
+      protected Autodesk.Revit.UI.UIDocument revitUiDoc;
       /// <summary>
       /// The client id is generated once per process and shared by every instance of this service.
       /// </summary>
@@ -70,10 +70,10 @@ namespace BelviLix.Plugins.Products.Revit.Shunt
       /// </summary>
       /// <param name="revitApplication"></param>
       /// <param name="revitUiDocument"></param>
-      public void Initialize(Autodesk.Revit.ApplicationServices.Application revitApplication, global::Autodesk.Revit.UI.UIDocument revitUiDocument)
+      public void Initialize(Autodesk.Revit.ApplicationServices.Application revitApplication, Autodesk.Revit.UI.UIDocument revitUiDocument)
       {
          RevitApp = revitApplication;
-         revitDoc = revitUiDocument;
+         revitUiDoc = revitUiDocument;
       }
 
       public override PrimaryCircuit ReadPrimaryCircuitDataFromSystem(

@@ -13,7 +13,7 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
     public class VentilationRevitApplication : BelviLix.Plugins.UI.VentilationApplication
     {
         protected Autodesk.Revit.ApplicationServices.Application revitApp;
-        protected Autodesk.Revit.UI.UIDocument revitDoc;
+        protected Autodesk.Revit.UI.UIDocument revitUiDoc;
 
         private RibbonApplication ribbonApplication;
 
@@ -50,12 +50,12 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
         public int InitCommand(Autodesk.Revit.UI.ExternalCommandData commandData)
         {
             this.revitApp = commandData.Application.Application;
-            this.revitDoc = commandData.Application.ActiveUIDocument;
+            this.revitUiDoc = commandData.Application.ActiveUIDocument;
 
             this.revitService = BelviLix.Plugins.UI.VentilationApplication.VentilationService as VentilationRevitService;
             if (this.revitService != null)
             {
-                this.revitService.Initialize(this.revitApp, this.revitDoc);
+                this.revitService.Initialize(this.revitApp, this.revitUiDoc);
             }
 
             return 0;
@@ -90,7 +90,7 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
         {
             // The base insert only runs when the active view passes the check; otherwise the user
             // sees an error box.
-            if (RevitUtils.CheckValidRevitView(BelviLix.Plugins.Models.CustomerData.CustomerSpecificData.ApplicationName, revitDoc))
+            if (RevitUtils.CheckValidRevitView(BelviLix.Plugins.Models.CustomerData.CustomerSpecificData.ApplicationName, revitUiDoc))
             {
                 base.CommandInsert(pluginVersion); // Base UI Command method
             }

@@ -16,7 +16,7 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
     /// </summary>
     public class VentilationRevitService : BelviLix.Plugins.Models.Ventilation.VentilationService
     {
-        protected Autodesk.Revit.UI.UIDocument revitDoc;
+        protected Autodesk.Revit.UI.UIDocument revitUiDoc;
 
         private QPDManager qpdManager;
 
@@ -87,7 +87,7 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
                     ProductToRevit prdToRevit = new ProductToRevit(
                         CustomerData.CustomerSpecificData.ApplicationName, 
                         this.RevitApp, 
-                        this.revitDoc, 
+                        this.revitUiDoc, 
                         airDevice.GetAirDeviceProductCodeAll(), 
                         airDevice.GetSelectedVariantId(), 
                         airDevice.SizingMode, 
@@ -127,7 +127,7 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
         public void Initialize(Autodesk.Revit.ApplicationServices.Application revitApplication, Autodesk.Revit.UI.UIDocument revitUiDocument)
         {
             this.RevitApp = revitApplication;
-            this.revitDoc = revitUiDocument;
+            this.revitUiDoc = revitUiDocument;
         }
         #endregion Public
 
