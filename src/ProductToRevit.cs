@@ -121,10 +121,10 @@ namespace BelviLix.Plugins.Products.Revit
             // Store cached template files to .dll directory of the plugin
             String execPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             // Template files are cached in a FamilyTemplates folder next to the plugin assembly.
-            String qpdDir = String.Format("{0}\\{1}", execPath, "FamilyTemplates");
+            String templateDir = String.Format("{0}\\{1}", execPath, "FamilyTemplates");
 
             // Create family
-            Welvidor.RevitCommonUtils.CFamilyCreator familyCreator = new Welvidor.RevitCommonUtils.CFamilyCreator(this.app, this.uiDoc.Document, qpdDir);
+            Welvidor.RevitCommonUtils.CFamilyCreator familyCreator = new Welvidor.RevitCommonUtils.CFamilyCreator(this.app, this.uiDoc.Document, templateDir);
             Welvidor.RevitCommonUtils.CProductDataSettings prdSel = new Welvidor.RevitCommonUtils.CProductDataSettings
             {
                 SourceQb = this.qpdMemoryStream,
@@ -179,23 +179,23 @@ namespace BelviLix.Plugins.Products.Revit
                             throw new Exception();
                         }
 
-                        int supplyConnectors = 0;
+                        int hvacConnectors = 0;
                         // Counts HVAC connectors; the count decides which airflow parameter the
                         // value goes to.
                         foreach (Autodesk.Revit.DB.Connector connector in instance.MEPModel.ConnectorManager.Connectors)
                         {
                             if (connector.Domain == Autodesk.Revit.DB.Domain.DomainHvac)
                             {
-                                supplyConnectors++;
+                                hvacConnectors++;
                             }
                         }
 
-                        if (supplyConnectors > 0)
+                        if (hvacConnectors > 0)
                         {
                             // With exactly one HVAC connector the built-in duct flow parameter
                             // takes the airflow. With two or more, the shared HVAC_DuctFlow
                             // parameter holds it instead.
-                            if (supplyConnectors == 1)
+                            if (hvacConnectors == 1)
                             {
                                 // airFlow is given in litres per second.
                                 if (!parameters.setValue(Autodesk.Revit.DB.BuiltInParameter.RBS_DUCT_FLOW_PARAM, airFlow, Autodesk.Revit.DB.DisplayUnitType.DUT_LITERS_PER_SECOND))
@@ -275,10 +275,10 @@ namespace BelviLix.Plugins.Products.Revit
         {
             if (!ValidateRfaFileName()) // Product with same name but different class found
             {
-                bool uniqueNameExists = true;
+                bool nameConflict = true;
                 int count = 1;
 
-                while(uniqueNameExists)
+                while(nameConflict)
                 {
                     // If the base name ends in "_" no extra separator is added. For example, "ABC_"
                     // becomes "ABC_0001", while "ABC" becomes "ABC_0001" too.
@@ -303,24 +303,24 @@ namespace BelviLix.Plugins.Products.Revit
                             IList<Autodesk.Revit.DB.ElementId> ids = family.GetFamilySymbolIds();
                             foreach (Autodesk.Revit.DB.ElementId id in ids)
                             {
-                                Autodesk.Revit.DB.Element oRevitElement = this.uiDoc.Document.GetElement(id);
-                                Welvidor.RevitCommonUtils.CElementParameters oCPSE = new Welvidor.RevitCommonUtils.CElementParameters(oRevitElement);
+                                Autodesk.Revit.DB.Element element = this.uiDoc.Document.GetElement(id);
+                                Welvidor.RevitCommonUtils.CElementParameters parameters = new Welvidor.RevitCommonUtils.CElementParameters(element);
 
                                 int elementClassParameter = 0;
-                                oCPSE.tryGetValue(Welvidor.RevitCommonUtils.CParamId.HVAC_PartClass, ref elementClassParameter);
+                                parameters.tryGetValue(Welvidor.RevitCommonUtils.CParamId.HVAC_PartClass, ref elementClassParameter);
 
                                 // A matching part class means the existing family can be reused
                                 // under this name, which ends the search.
                                 if (((uint)elementClassParameter) == this.partClassId)
                                 {
-                                    uniqueNameExists = false;
+                                    nameConflict = false;
                                 }
                             }
                         }
                     }
                     else
                     {
-                        uniqueNameExists = false;
+                        nameConflict = false;
                     }
                 }
             }
@@ -344,12 +344,12 @@ namespace BelviLix.Plugins.Products.Revit
                     IList<Autodesk.Revit.DB.ElementId> ids = family.GetFamilySymbolIds();
                     foreach (Autodesk.Revit.DB.ElementId id in ids)
                     {
-                        Autodesk.Revit.DB.Element oRevitElement = this.uiDoc.Document.GetElement(id);
-                        Welvidor.RevitCommonUtils.CElementParameters oCPSE = new Welvidor.RevitCommonUtils.CElementParameters(oRevitElement);
+                        Autodesk.Revit.DB.Element element = this.uiDoc.Document.GetElement(id);
+                        Welvidor.RevitCommonUtils.CElementParameters parameters = new Welvidor.RevitCommonUtils.CElementParameters(element);
                              
                         int classId = 0;
                         // If the parameter cannot be read, classId stays 0 and is compared as 0.
-                        oCPSE.tryGetValue(Welvidor.RevitCommonUtils.CParamId.HVAC_PartClass, ref classId);
+                        parameters.tryGetValue(Welvidor.RevitCommonUtils.CParamId.HVAC_PartClass, ref classId);
 
                         if(((uint)classId) != this.partClassId)
                         {
