@@ -39,7 +39,7 @@ namespace BelviLix.Plugins.Products.Revit
             this.sizingMode = sizingMode;
             // The class name is resolved once here and compared later against the part class
             // stored on existing family types to decide whether a name can be reused.
-            this.partClassId = (uint)(Welvidor.RevitCommonUtils.QpdUtils.partClassNameToId(qpdClassName));
+            this.partClassId = (uint)Welvidor.RevitCommonUtils.QpdUtils.partClassNameToId(qpdClassName);
             this.qpdMemoryStream = qpdStream;
             this.offset = offset;
             this.airFlow = airFlow;
@@ -213,7 +213,7 @@ namespace BelviLix.Plugins.Products.Revit
                         }
                         else
                         {
-                            throw new Exception(); ;
+                            throw new Exception();
                         }
                     }
                     else
@@ -333,8 +333,6 @@ namespace BelviLix.Plugins.Products.Revit
         /// </summary>
         private bool ValidateRfaFileName()
         {
-            bool nameValid = true;
-
             IEnumerable<Autodesk.Revit.DB.Family> families = new Autodesk.Revit.DB.FilteredElementCollector(this.uiDoc.Document).WherePasses(new Autodesk.Revit.DB.ElementClassFilter(typeof(Autodesk.Revit.DB.Family))).Cast<Autodesk.Revit.DB.Family>().Where(family => family.Name.ToLower().Equals(this.rfaName.ToLower()));
 
             if((families != null) && (families.Count() > 0))
@@ -359,7 +357,7 @@ namespace BelviLix.Plugins.Products.Revit
                 }
             }
 
-            return nameValid;
+            return true;
         }
     
     }

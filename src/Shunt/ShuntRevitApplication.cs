@@ -103,9 +103,7 @@ namespace BelviLix.Plugins.Products.Revit.Shunt
         /// </summary>
         public override List<BelviLixProjectSystem> GetBelviLixPipingSystems()
         {
-            List<BelviLixProjectSystem> belviLixPipingSystems = new List<BelviLixProjectSystem>();
-
-            return belviLixPipingSystems;
+            return new List<BelviLixProjectSystem>();
         }
 
         /// <summary>

@@ -172,7 +172,7 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
             qpdManager = new QPDManager();
             qpdManager.OpenTempDb(ref airDevice);
 
-            if (!airDevice.DatabaseExistent.HasValue || ((bool)airDevice.DatabaseExistent.Value) == false)
+            if (!airDevice.DatabaseExistent.HasValue || airDevice.DatabaseExistent.Value == false)
             {
                 qpdManager.CreateAirDeviceRecords(airDevice);
             }
